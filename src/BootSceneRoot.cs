@@ -1,0 +1,58 @@
+using System.Collections;
+using CatGame.Scripts.Services.Cloud;
+using Shared.Scripts.Services;
+using Shared.Scripts.Services.pribevex;
+using Shared.Scripts.Utils;
+using UnityEngine;
+using Zenject;
+
+public class BootSceneRoot : SceneRoot{
+
+	//--- Fields ---
+	[Inject]
+	private ICurtains<CatCurtainsParams> _curtains;
+    [Inject]
+    private NBSConfigService _config;
+
+
+
+	//--- Methods ---
+    IEnumerator MergeHandler(NBSCloudSaveService.MergeBucketResult result, string remote, string local)
+    {
+        Debug.Log("Merge handler");
+        result.Complete("Merged darta");
+        yield break;
+    }
+
+	/// <summary>
+	/// Remote settings are synced first, with 1f passed as the sync argument, so the version checks
+	/// below read values fetched this session.
+	/// </summary>
+	protected override IEnumerator GoRoutine(){
+
+        yield return _config.SyncConfig(1f);
+
+        yield return new WaitForSeconds(1f);
+
+
+        // Any positive major minimum, or a zero major with a positive minor, sends the player to
+        // the update screen and skips the main scene.
+        if (0 < CatGameGlobalSettings.LowestMajorVersion)
+        {
+            _curtains.ChangeScene<ForceUpdateRoot>(null);
+            yield break;
+        }
+
+        if (0 == CatGameGlobalSettings.LowestMajorVersion && 0 < CatGameGlobalSettings.LowestMinorVersion)
+        {
+            _curtains.ChangeScene<ForceUpdateRoot>(null);
+            yield break;
+        }
+
+        // The cat stays hidden as the curtains open onto the main scene.
+        _curtains.ChangeScene<CatSceneRoot>(new CatCurtainsParams{showCatOnOpen = false});
+
+
+
+	}
+}

@@ -1,5 +1,4 @@
 using System.Collections;
-using CatGame.Scripts.Services.Cloud;
 using Shared.Scripts.Services;
 using Shared.Scripts.Services.pribevex;
 using Shared.Scripts.Utils;

@@ -1,7 +1,6 @@
 using System.Collections;
 using CatGame.Scripts.Audio;
 using CatGame.Scripts.Logic;
-using CatGame.Scripts.Services.Cloud;
 using DG.Tweening;
 using Shared.Scripts;
 using Shared.Scripts.Services;

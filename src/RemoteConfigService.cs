@@ -17,6 +17,8 @@ public class RemoteConfigService<TSettingsClass> : AsyncService, IApplicationSus
 
 	protected override IEnumerator LoadRoutine()
 	{
+		_configService.ConfigReceived += HandleRemoteUpdate;
+		HandleRemoteUpdate();
 		yield return null;
 	}
 

@@ -19,7 +19,7 @@ public class UserService : AsyncService
 
         for (int i = 0; i < 12; i++)
         {
-            passwordStr = passwordStr + chars[Random.Range(0, chars.Length - 1)];
+            passwordStr = passwordStr + chars[Random.Range(0, chars.Length)];
         }
 
         return passwordStr;

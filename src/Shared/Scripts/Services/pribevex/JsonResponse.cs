@@ -1,8 +1,6 @@
 using System.Collections;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BestHTTP.JSON;
-using JsonSerializer = BestHTTP.JSON.LitJson.JsonSerializer;
 using HTTPRequest = BestHTTP.HTTPRequest;
 using HTTPResponse = BestHTTP.HTTPResponse;
 using HTTPMethods = BestHTTP.HTTPMethods;

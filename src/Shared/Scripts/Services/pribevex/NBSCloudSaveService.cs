@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Shared.Scripts.Services.pribevex.API.CloudSave;
 using Shared.Scripts.Services.pribevex.Requests;
 using UnityEngine;
 using HTTPRequest = BestHTTP.HTTPRequest;
@@ -162,7 +161,7 @@ namespace Shared.Scripts.Services.pribevex
 		{		
 			// The last known ETag goes with the write, so the server can detect that it changed
 			// elsewhere.
-			var writeRequest = new WriteCloudSaveRequest(bucketName, data, "PID", bucketData.ETag ?? string.Empty);
+			var writeRequest = new WriteCloudSaveRequest(bucketName, data, _nbs.PlayerId, bucketData.ETag ?? string.Empty);
 			yield return _nbs.JsonRequestRoutine(writeRequest);
 			// The remote ETag is taken even on conflict, so the merged retry writes against the
 			// server's current version.

@@ -58,8 +58,14 @@ namespace Shared.Scripts.Services.pribevex
 			_currentConfig = _currentConfig ?? new JObject();
 		}
 
+		/// <summary>
+		/// Raised when a sync brings new config data.
+		/// </summary>
+		public event Action ConfigReceived;
+
 		void OnConfigReceieved()
 		{
+			ConfigReceived?.Invoke();
 		}
 
 		string MakeKey(string configName)

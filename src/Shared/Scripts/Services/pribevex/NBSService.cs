@@ -94,7 +94,7 @@ namespace Shared.Scripts.Services.pribevex
                     rng.GetBytes(buffer);
                     // Each character takes four random bytes read as a uint and reduced by the
                     // modulus to an index into chars.
-                    int index = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)(chars.Length - 1));
+                    int index = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)chars.Length);
                     passwordStr = passwordStr + chars[index];
                 }
             }

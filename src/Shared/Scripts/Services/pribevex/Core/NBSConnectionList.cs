@@ -1,7 +1,5 @@
 using System;
 using BestHTTP;
-using DarkTonic.MasterAudio;
-using Fabric;
 using Newtonsoft.Json;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using BestHTTP;
-using DarkTonic.MasterAudio;
-using Fabric;
 using UnityEngine;
 using HTTPRequest = BestHTTP.HTTPRequest;
 using HTTPResponse = BestHTTP.HTTPResponse;

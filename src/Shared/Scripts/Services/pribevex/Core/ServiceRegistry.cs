@@ -24,7 +24,7 @@ namespace Shared.Scripts.Services.pribevex.Core
 	        }
 
 	        var serv = this[serviceName];
-	        if (serv.Status == ServiceInfo.eStatus.unavailable || serv.Status == ServiceInfo.eStatus.unavailable)
+	        if (serv.Status == ServiceInfo.eStatus.unavailable || serv.Status == ServiceInfo.eStatus.unknown)
 	        {
 		        return false;
 	        }
@@ -36,7 +36,6 @@ namespace Shared.Scripts.Services.pribevex.Core
 		        return UnityEngine.Random.Range(0f, 1f) < serv.percent_available;
 	        }
 
-	        // A listed service whose status is unknown counts as available.
 	        return true;
         }
         

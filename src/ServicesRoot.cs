@@ -1,7 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
 using JMExtensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Zenject;
 
 /// <summary>
 /// Persistent root holding the services. _isAlive is static, so it is set once per run.
@@ -13,6 +15,9 @@ public class ServicesRoot : MonoBehaviour
     private static bool _isAlive;
     private static ServicesRoot Instance { get; set; }
 
+    [Inject] private List<AsyncService> _services;
+    [Inject] private List<IApplicationSuspendHandler> _suspendHandlers;
+
     void OnEnable()
     {
         _isAlive = true;
@@ -22,9 +27,25 @@ public class ServicesRoot : MonoBehaviour
     {
         
         DontDestroyOnLoad(gameObject);
+        // Loaded one after another, in binding order, as each needs the ones before it.
+        foreach (var service in _services)
+        {
+            yield return service.Load();
+        }
         Instance = this;
         
         yield return null;
+    }
+
+    void OnApplicationPause(bool paused)
+    {
+        foreach (var handler in _suspendHandlers)
+        {
+            if (paused)
+                handler.OnSuspend();
+            else
+                handler.OnResume();
+        }
     }
 
     public static IEnumerator EnsureLoaded()

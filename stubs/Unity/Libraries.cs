@@ -1,5 +1,5 @@
-// Stand-ins for small outside libraries: TextMesh Pro's text label and font asset, and Odin
-// Inspector's Required attribute (an editor check, nothing at run time).
+// Stand-ins for small outside libraries: TextMesh Pro's text label and font asset, DragonBones'
+// animation player, and Odin Inspector's Required attribute (an editor check, nothing at run time).
 using System;
 using UnityEngine;
 
@@ -18,4 +18,27 @@ namespace Sirenix.OdinInspector
 {
 	[AttributeUsage(AttributeTargets.Field)]
 	public class RequiredAttribute : Attribute { }
+}
+
+namespace DragonBones
+{
+	/// <summary>Stand-in for a skeletal animation player: it only keeps what it was told to play.</summary>
+	public class Animation
+	{
+		public string lastAnimationName { get; private set; }
+		public bool isPlaying { get; private set; }
+
+		public void Play(string animationName = null, int playTimes = -1)
+		{
+			lastAnimationName = animationName ?? lastAnimationName;
+			isPlaying = true;
+		}
+
+		public void Stop() => isPlaying = false;
+	}
+
+	public class UnityArmatureComponent : MonoBehaviour
+	{
+		public Animation dbanimation { get; } = new Animation();
+	}
 }

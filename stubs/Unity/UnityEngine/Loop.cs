@@ -47,11 +47,15 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup => (float)_clock.Elapsed.TotalSeconds;
 
+		private static float _lastFrame;
+
+		/// <summary>As in Unity, a frame counts at most a third of a second of game time.</summary>
 		internal static void NextFrame()
 		{
 			var now = realtimeSinceStartup;
-			deltaTime = now - time;
-			time = now;
+			deltaTime = Math.Min(now - _lastFrame, 1f / 3);
+			_lastFrame = now;
+			time += deltaTime;
 			frameCount++;
 		}
 	}

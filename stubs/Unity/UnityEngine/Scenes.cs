@@ -69,14 +69,17 @@ namespace UnityEngine.SceneManagement
 			_scenes.Add(scene);
 			if (mode == LoadSceneMode.Single || _active == null) _active = scene;
 
-			building++;
-			var root = new GameObject(sceneName);
-			MoveToScene(root, scene);
-			foreach (var t in types) root.AddComponent(t);
-			Builder.Fill(root);
-			Builder.LayFile(root, Path.Combine(Application.dataPath, sceneName + ".json"));
-			building--;
-			Lifecycle.WakeTree(root);
+			if (types.Length > 0)
+			{
+				building++;
+				var root = new GameObject(sceneName);
+				MoveToScene(root, scene);
+				foreach (var t in types) root.AddComponent(t);
+				Builder.Fill(root);
+				Builder.LayFile(root, Path.Combine(Application.dataPath, sceneName + ".json"));
+				building--;
+				Lifecycle.WakeTree(root);
+			}
 			sceneLoaded?.Invoke(new Scene(scene), mode);
 		}
 

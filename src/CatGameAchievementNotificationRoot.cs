@@ -57,12 +57,13 @@ public class CatGameAchievementNotificationRoot : AchievementNotificationRoot{
 	}
 
 	/// <summary>
-	/// onComplete is never invoked here.
+	/// onComplete is called once the slide-out ends.
 	/// </summary>
 	protected override void TransitionOut(System.Action onComplete){
 		_dialog.DOFade(0, 0.3f);
 		_dialogTransform.DOAnchorPosY(_outY, 0.2f).SetEase(Ease.InSine).OnComplete(()=>{
 			_dialogTransform.parent.gameObject.SetActive(false);
+			onComplete();
 		});
 	}
 }

@@ -1,4 +1,6 @@
 using CatGame.Scripts.Audio;
+using Shared.Scripts;
+using Shared.Scripts.Achievements;
 using Shared.Scripts.Services;
 using Shared.Scripts.Services.pribevex;
 using Shared.Scripts.Services.pribevex.Core;
@@ -16,6 +18,8 @@ public class CatGameInstaller : MonoInstaller
 	private CoroutineRunner _coroutineRunner;
 	[SerializeField]
 	private NBSConnectionList _connections;
+	[SerializeField]
+	private CatGameAchievementNotificationRoot _achievementPopup;
 
 	public override void InstallBindings()
 	{
@@ -34,9 +38,14 @@ public class CatGameInstaller : MonoInstaller
 		Container.Bind<AssetBundleService>().AsSingle();
 		Container.Bind<MusicService>().AsSingle();
 		Container.Bind<CatSFXService>().AsSingle();
+		Container.Bind<BackButtonManager>().AsSingle();
+		Container.Bind<DialogService>().AsSingle();
+		Container.Bind<FacebookService>().AsSingle();
+		Container.Bind<AchievementService>().AsSingle();
 
 		Container.Bind<CoroutineRunner>().FromInstance(_coroutineRunner);
 		Container.Bind<NBSConnectionList>().FromInstance(_connections);
+		Container.Bind(typeof(IInitializable), typeof(AchievementNotificationRoot)).FromInstance(_achievementPopup);
 
 		SceneManager.LoadScene(CatCurtainsScene.SceneName, LoadSceneMode.Additive);
 		var curtains = SceneManager.GetSceneByName(CatCurtainsScene.SceneName).GetRootGameObjects()[0];

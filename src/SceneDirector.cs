@@ -222,11 +222,11 @@ public class SceneDirector : IInitializable
     }
 
     /// <summary>
-    /// Always returns null.
+    /// Loads the dialog's scene over the current one, as AddNewScene does.
     /// </summary>
     public SceneLoadOp<T> SpawnDialog<T>() where T : SceneDialogRoot
     {
-        return null;
+        return AddNewScene<T>();
     }
 
     public delegate void SceneChangedHandler(string sceneName);

@@ -58,6 +58,8 @@ namespace CatGame.Tests
 			Pump(() => done, seconds);
 		}
 
+		public static IEnumerator Then(object wait, Action then) => Wrap(wait, then);
+
 		private static IEnumerator Wrap(object wait, Action then)
 		{
 			yield return wait;
@@ -85,5 +87,16 @@ namespace CatGame.Tests
 		}
 
 		public static T As<T>(this object o) => (T)o;
+
+		/// <summary>What is written to the console (the game's and the server's log) while it is not disposed.</summary>
+		public sealed class Log : IDisposable
+		{
+			private readonly TextWriter _console = Console.Out;
+			private readonly StringWriter _text = new StringWriter();
+
+			public Log() => Console.SetOut(TextWriter.Synchronized(_text));
+			public bool Has(string line) => _text.ToString().Contains(line);
+			public void Dispose() => Console.SetOut(_console);
+		}
 	}
 }

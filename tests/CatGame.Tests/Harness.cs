@@ -51,7 +51,7 @@ namespace CatGame.Tests
 		}
 
 		/// <summary>Yields <paramref name="wait"/> (a routine, a coroutine, ...) on the runner and pumps frames until it ends.</summary>
-		public static void Run(this CoroutineRunner runner, object wait, double seconds = 15)
+		public static void RunToEnd(this CoroutineRunner runner, object wait, double seconds = 15)
 		{
 			var done = false;
 			runner.Run(Wrap(wait, () => done = true));
@@ -66,7 +66,7 @@ namespace CatGame.Tests
 			then();
 		}
 
-		/// <summary>The backend client and its services as the installer joins them, loaded against the server.</summary>
+		/// <summary>The backend client and its services as the installer joins them, NBSService loaded against the server.</summary>
 		public static DiContainer Backend(WebApplication server, bool load = true)
 		{
 			var go = new GameObject("GameRoot");
@@ -82,7 +82,7 @@ namespace CatGame.Tests
 			c.Bind(typeof(AsyncService), typeof(INBSService)).To<NBSService>().AsSingle();
 			c.Bind(typeof(AsyncService), typeof(NBSConfigService)).To<NBSConfigService>().AsSingle();
 			c.Bind(typeof(AsyncService), typeof(NBSCloudSaveService)).To<NBSCloudSaveService>().AsSingle();
-			if (load) runner.Run(c.Resolve<INBSService>().As<AsyncService>().Load());
+			if (load) runner.RunToEnd(c.Resolve<INBSService>().As<AsyncService>().Load());
 			return c;
 		}
 

@@ -42,6 +42,7 @@ public class CatGameInstaller : MonoInstaller
 		Container.Bind<DialogService>().AsSingle();
 		Container.Bind<FacebookService>().AsSingle();
 		Container.Bind<AchievementService>().AsSingle();
+		Container.Bind<AmplitudeAnalytics>().AsSingle();
 
 		Container.Bind<CoroutineRunner>().FromInstance(_coroutineRunner);
 		Container.Bind<NBSConnectionList>().FromInstance(_connections);

@@ -1,11 +1,12 @@
 using System.Collections;
 using CatGame.Scripts.Logic;
+using Shared.Scripts.Services;
 using UnityEngine;
 using Zenject;
 
 /// <summary>
 /// The title scene. Play asks for a game mode, and for a custom setup when the mode gives no
-/// config.
+/// config, then starts the game; Continue resumes the saved game. Autoplay starts games by itself.
 /// </summary>
 public class CatSceneRoot : SceneRoot
 {
@@ -13,9 +14,13 @@ public class CatSceneRoot : SceneRoot
 	private MusicService _music;
 	[Inject]
 	private SceneDirector _director;
+	[Inject]
+	private ICurtains<CatCurtainsParams> _curtains;
 
 	[SerializeField]
 	private TextLocalizer _playLabel;
+	[SerializeField]
+	private GameObject _continueButton;
 
 	private GameModeSelectDialogRoot _modeDialog;
 	private GameConfigDialogRoot _customDialog;
@@ -24,6 +29,7 @@ public class CatSceneRoot : SceneRoot
 	protected override void Go()
 	{
 		_music.PlayTrack(MusicService.Track.Title);
+		_continueButton.SetActive(PlayerPrefs.HasKey("currentGame"));
 	}
 
 	protected override IEnumerator GoRoutine()
@@ -34,6 +40,10 @@ public class CatSceneRoot : SceneRoot
 		yield return customLoad;
 		_modeDialog = modeLoad.Root;
 		_customDialog = customLoad.Root;
+		if (CatGameGlobalSettings.AutoPlay)
+		{
+			StartGame(GameConfig.DefaultConfig);
+		}
 	}
 
 	public void Play()
@@ -66,7 +76,15 @@ public class CatSceneRoot : SceneRoot
 
 	private void StartGame(GameConfig config)
 	{
-		Debug.Log("Chosen game: " + string.Join(", ", System.Array.ConvertAll(config.Players, p => p.name + " " + p.type + " " + p.difficulty))
-		          + (config.Ranked ? " (ranked)" : "") + (config.IsTutorial ? " (tutorial " + config.gameType.GetType().Name + ")" : ""));
+		_curtains.ChangeSceneT<CatGameRoot, CatGameRoot.GameParams>(new CatGameRoot.GameParams(false, config));
+	}
+
+	public void Continue()
+	{
+		if (PlayerPrefs.HasKey("currentGame"))
+		{
+			var saved = GameStateManager.FromJson(PlayerPrefs.GetString("currentGame"), null);
+			_curtains.ChangeSceneT<CatGameRoot, CatGameRoot.GameParams>(new CatGameRoot.GameParams(true, saved.CurrentState.Persistent.Config));
+		}
 	}
 }

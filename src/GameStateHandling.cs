@@ -72,7 +72,7 @@ public class CatGameRoot : SceneRootT<CatGameRoot.GameParams>, IGameMessageHandl
     private CatCardDataRepository tutorialCatRepoQuick;
 
     protected PauseMenuSceneRoot _pauseMenu;
-    protected CatGameBoard    _boardRoot;
+    protected CatGameBoardRoot    _boardRoot;
     protected bool                _gameEnded;
 
     protected CatGameControllerDelegate     _uiDelegate;
@@ -98,9 +98,8 @@ public class CatGameRoot : SceneRootT<CatGameRoot.GameParams>, IGameMessageHandl
 
     protected CatGame.Scripts.Logic.GameStateManager LoadExistingGameState() {
         string json = PlayerPrefs.GetString("currentGame");
-        // The saved game is rebuilt with the repository on this GameObject, not with
-        // standardCatRepo.
-        var game = CatGame.Scripts.Logic.GameStateManager.FromJson(json, GetComponent<CatCardDataRepository>());
+        // The saved game is rebuilt with the standard repository, which every saved game uses.
+        var game = CatGame.Scripts.Logic.GameStateManager.FromJson(json, standardCatRepo);
         return game;
     }
 

@@ -1,4 +1,3 @@
-using System.Collections;
 using CatGame.Scripts.Logic;
 using Shared.Scripts;
 using Zenject;
@@ -6,35 +5,10 @@ using Zenject;
 /// <summary>
 /// Picks a tutorial: its result is the chosen tutorial's config, or it is cancelled.
 /// </summary>
-public class TutorialSelectDialogRoot : SceneRoot
+public class TutorialSelectDialogRoot : DialogRoot<GameConfig>
 {
 	[Inject]
-	private BackButtonManager _backBtnMgr;
-	[Inject]
 	private LocalisationService _localisation;
-
-	private AsyncTask<GameConfig> _result;
-
-	public void Awake()
-	{
-		gameObject.SetActive(false);
-	}
-
-	public AsyncTaskStatusT<GameConfig> RunDialog()
-	{
-		gameObject.SetActive(true);
-		_result = new AsyncTask<GameConfig>();
-		StartCoroutine(RunDialogRoutine(_result));
-		return _result;
-	}
-
-	private IEnumerator RunDialogRoutine(AsyncTask<GameConfig> result)
-	{
-		_backBtnMgr.Push(Cancel);
-		yield return result;
-		_backBtnMgr.Pop(Cancel);
-		gameObject.SetActive(false);
-	}
 
 	public void PlayIntroduction()
 	{

@@ -36,6 +36,11 @@ namespace CatGame.Scripts.Logic
 			Ranked = ranked;
 		}
 
+		public string PlayerName(int index)
+		{
+			return Players[index].name ?? "Player " + (index + 1);
+		}
+
 		/// <summary>
 		/// A human against a medium AI.
 		/// </summary>

@@ -34,21 +34,22 @@ namespace Shared.Scripts
 			StartCoroutine(ChangeSceneRoutine(curtainParams, () => _director.LoadNewRootSceneT<T, TP>(enableRewind)));
 		}
 
+		/// <summary>
+		/// Curtains that are already closed, as after a game's results, are not closed again.
+		/// </summary>
 		public IEnumerator Close(TParams curtainParams)
 		{
-			yield return CloseRoutine(curtainParams ?? _defaultParams);
-			_isClosed = true;
+			if (!_isClosed)
+			{
+				yield return CloseRoutine(curtainParams ?? _defaultParams);
+				_isClosed = true;
+			}
 		}
 
 		private IEnumerator ChangeSceneRoutine(TParams curtainParams, Func<CustomYieldInstruction> load)
 		{
 			curtainParams = curtainParams ?? _defaultParams;
-			// Curtains already closed, as after a game's results, are not closed again.
-			if (!_isClosed)
-			{
-				yield return Close(curtainParams);
-			}
-
+			yield return Close(curtainParams);
 			yield return OnStartLoading(curtainParams);
 			yield return load();
 			_isClosed = false;

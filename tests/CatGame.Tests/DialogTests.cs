@@ -67,7 +67,8 @@ namespace CatGame.Tests
 		public void RankedAsksToSignInLinksTheTokenAndThenGivesTheRankedConfig()
 		{
 			var facebook = ProgramFixture.Container.Resolve<FacebookService>();
-			Assert.False(facebook.IsLoggedIn);
+			// Signed out, whatever an earlier test did: the service has no sign-out of its own.
+			typeof(FacebookService).GetProperty("Token").SetValue(facebook, string.Empty);
 			var result = ModeDialog.RunDialog();
 
 			Host.Execute("click GameModeSelectDialogRoot PlayRanked");
@@ -171,6 +172,7 @@ namespace CatGame.Tests
 			var popup = Resources.FindObjectsOfTypeAll<CatGameAchievementNotificationRoot>().Single();
 			var label = popup.GetComponentInChildren<TextMeshProUGUI>(true);
 			var icon = popup.GetComponentInChildren<UnityEngine.UI.Image>(true);
+			foreach (var a in achievements.Achievements) PlayerPrefs.DeleteKey("achievement_" + a.achievementID);
 			try
 			{
 				achievements.Unlock("first_game");

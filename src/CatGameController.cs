@@ -1,3 +1,4 @@
+// Part of the stand-in for the card game's rules, which are not in this code (see Scripts/Logic/GameStateManager.cs).
 using System.Collections;
 using System.Linq;
 using CatGame.Scripts.Logic;

@@ -100,7 +100,8 @@ namespace UnityEngine
 	{
 		private static readonly System.Random _random = new System.Random();
 		public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
-		public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
+		/// <summary>As in Unity, both ends can come up.</summary>
+		public static float Range(float min, float max) => min + (float)(_random.Next(int.MaxValue) / (double)(int.MaxValue - 1)) * (max - min);
 		public static float value => (float)_random.NextDouble();
 	}
 

@@ -94,6 +94,7 @@ public class CatGameController
 		}
 
 		gameEnded = true;
+		Debug.Log($"Game over after {PlayTime:0} seconds of play");
 	}
 
 	/// <summary>Easy picks at random, Medium the best card half the time, Hard always the best.</summary>

@@ -31,8 +31,8 @@ namespace BestHTTP
 			MethodType = method;
 		}
 
-		public Uri Uri { get; }
-		public HTTPMethods MethodType { get; }
+		private Uri Uri { get; }
+		private HTTPMethods MethodType { get; }
 		public byte[] RawData { get; set; }
 		public HTTPResponse Response { get; private set; }
 		public override bool keepWaiting => !_done;

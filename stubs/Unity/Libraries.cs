@@ -25,14 +25,9 @@ namespace DragonBones
 	/// <summary>Stand-in for a skeletal animation player: it only keeps what it was told to play.</summary>
 	public class Animation
 	{
-		public string lastAnimationName { get; private set; }
 		public bool isPlaying { get; private set; }
 
-		public void Play(string animationName = null, int playTimes = -1)
-		{
-			lastAnimationName = animationName ?? lastAnimationName;
-			isPlaying = true;
-		}
+		public void Play(string animationName, int playTimes) => isPlaying = true;
 
 		public void Stop() => isPlaying = false;
 	}

@@ -80,7 +80,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress => isDone ? 1f : 0f;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -105,11 +104,6 @@ namespace UnityEngine
 			c.Resume();
 			if (!c.done) _running.Add(c);
 			return c;
-		}
-
-		internal static void StopAll(MonoBehaviour owner)
-		{
-			foreach (var c in _running.Where(c => c._owner == owner)) c.done = true;
 		}
 
 		internal static void ResumeAll()

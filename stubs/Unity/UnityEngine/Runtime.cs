@@ -111,16 +111,12 @@ namespace UnityEngine
 	{
 		public static bool isEditor => false;
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static string version { get; set; } = "1.0.0";
 		/// <summary>Folder of the scenes' data files; the host may point it elsewhere.</summary>
 		public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Scenes");
 		/// <summary>Folder that holds one folder per asset bundle.</summary>
 		public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "AssetBundles");
-		public static bool isQuitting { get; private set; }
-
 		public static void Quit()
 		{
-			isQuitting = true;
 			PlayerPrefs.Save();
 		}
 	}
@@ -144,7 +140,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 1920;
 	}
 
-	public enum KeyCode { None, Escape, Return, Space }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
@@ -165,7 +161,6 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public static Vector2 zero => new Vector2(0, 0);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public override string ToString() => $"({x:0.##}, {y:0.##})";

@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace BestHTTP
 {
-	public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
+	public enum HTTPMethods { Get, Post }
 
 	public class HTTPResponse
 	{

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InBack, OutBack, InOutBack, OutElastic, InQuad, OutQuad }
+	public enum Ease { Linear, InSine, InBack, OutBack, OutElastic }
 
 	public class Tweener
 	{

@@ -13,7 +13,6 @@ namespace Zenject
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 	public class InjectAttribute : Attribute
 	{
-		public bool Optional;
 	}
 
 	public interface IInitializable
@@ -68,8 +67,6 @@ namespace Zenject
 			return Instance(b);
 		}
 
-		public List<T> ResolveAll<T>() => ResolveAll(typeof(T)).Cast<T>().ToList();
-
 		private IEnumerable<object> ResolveAll(Type contract) =>
 			_bindings.Where(x => x.contracts.Contains(contract)).Select(Instance).Distinct().ToList();
 
@@ -90,8 +87,7 @@ namespace Zenject
 			{
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					var attr = f.GetCustomAttribute<InjectAttribute>();
-					if (attr == null) continue;
+					if (!f.IsDefined(typeof(InjectAttribute))) continue;
 					var type = f.FieldType;
 					if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 					{
@@ -99,8 +95,7 @@ namespace Zenject
 						foreach (var item in ResolveAll(type.GetGenericArguments()[0])) list.Add(item);
 						f.SetValue(target, list);
 					}
-					else if (!attr.Optional || _bindings.Any(x => x.contracts.Contains(type)))
-						f.SetValue(target, Resolve(type));
+					else f.SetValue(target, Resolve(type));
 				}
 			}
 		}

@@ -46,17 +46,12 @@ namespace UnityEngine
 			Values.TryGetValue(key, out var v) && v.Type == JTokenType.String ? (string)v : defaultValue;
 		public static int GetInt(string key, int defaultValue = 0) =>
 			Values.TryGetValue(key, out var v) && v.Type == JTokenType.Integer ? (int)v : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) =>
-			Values.TryGetValue(key, out var v) && v.Type == JTokenType.Float ? (float)v : defaultValue;
 		public static void SetString(string key, string value) => Values[key] = value;
 		public static void SetInt(string key, int value) => Values[key] = value;
-		public static void SetFloat(string key, float value) => Values[key] = new JValue((double)value);
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) => Values.Remove(key);
 		public static void DeleteAll() => Values.Clear();
 		public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
-		/// <summary>Stand-in only: forgets the values in memory, so the next read loads the file.</summary>
-		public static void Reload() => _values = null;
 	}
 
 	public static class JsonUtility

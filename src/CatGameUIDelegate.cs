@@ -95,7 +95,7 @@ public class CatGameControllerDelegate : CatGameUIDelegate
 		var picked = -1;
 		_grid.OnPick = index => picked = index;
 		Debug.Log("Your turn: pick a cat from the market with CatGrid Pick <index>");
-		while (picked < 0)
+		while (picked < 0 || picked >= Game.CurrentState.Current.Market.Count)
 		{
 			yield return null;
 		}

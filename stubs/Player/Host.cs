@@ -46,6 +46,18 @@ namespace CatGame.Player
 			var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0) return;
 			Console.WriteLine("> " + line);
+			try
+			{
+				Run(words);
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		private static void Run(string[] words)
+		{
 			switch (words[0])
 			{
 				case "click": Click(words[1], words[2], words.Skip(3).ToArray()); break;

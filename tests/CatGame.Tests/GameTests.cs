@@ -79,6 +79,9 @@ namespace CatGame.Tests
 				StartCustomGame();
 				var config = Game().CurrentState.Persistent.Config;
 				Assert.Equal(new[] { GameConfig.PlayerType.Human, GameConfig.PlayerType.AI }, config.Players.Select(p => p.type));
+				PlayUntil(() => HumanTurn() && Game().CurrentState.Current.Market.Count == 1);
+				Host.Execute("click CatGrid Pick 1");
+				Host.Execute("wait 0.1");
 				PlayUntil(() => Find<GameEndDialogRoot>() != null);
 				var game = Game().CurrentState;
 				Assert.True(game.Current.IsOver);

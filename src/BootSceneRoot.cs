@@ -34,15 +34,16 @@ public class BootSceneRoot : SceneRoot{
         yield return new WaitForSeconds(1f);
 
 
-        // Any positive major minimum, or a zero major with a positive minor, sends the player to
-        // the update screen and skips the main scene.
-        if (0 < CatGameGlobalSettings.LowestMajorVersion)
+        // A build below the major minimum, or on it and below the minor minimum, sends the player
+        // to the update screen and skips the main scene.
+        var build = System.Version.Parse(Application.version);
+        if (build.Major < CatGameGlobalSettings.LowestMajorVersion)
         {
             _curtains.ChangeScene<ForceUpdateRoot>(null);
             yield break;
         }
 
-        if (0 == CatGameGlobalSettings.LowestMajorVersion && 0 < CatGameGlobalSettings.LowestMinorVersion)
+        if (build.Major == CatGameGlobalSettings.LowestMajorVersion && build.Minor < CatGameGlobalSettings.LowestMinorVersion)
         {
             _curtains.ChangeScene<ForceUpdateRoot>(null);
             yield break;

@@ -116,6 +116,10 @@ public class SceneDirector : IInitializable
     {
         //Wipe the scenes and bring the container back to live
         yield return ResetScenes();
+
+        if(OnSceneChanged != null)
+            OnSceneChanged(sceneName);
+
         yield return AddNewSceneRoutineT<T, TP>(result, sceneName, param);
     }
 

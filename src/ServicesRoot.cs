@@ -52,11 +52,12 @@ public class ServicesRoot : MonoBehaviour
     {
         if (_isAlive)
         {
+            yield return WaitForServices();
             yield break;
         }
 
-        // Set before loading so a second caller does not load the scene again while the first is
-        // waiting.
+        // Set before loading so a second caller does not load the scene again, and waits with the
+        // first instead.
         _isAlive = true;
         
         SceneManager.LoadScene(Name, LoadSceneMode.Additive);

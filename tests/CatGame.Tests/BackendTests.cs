@@ -58,6 +58,22 @@ namespace CatGame.Tests
 			Assert.NotNull(SendJson(c, new RemoteConfigRequest("main", "")).Response["etag"]);
 			Assert.NotEqual("stale", NBSToken.LoadToken().token);
 			Assert.Equal(pid, nbs.PlayerId);
+
+			// A client the server refuses signs nothing, so no response comes: the load ends signed
+			// out, the config sync ends without an error, and a cloud save fails.
+			PlayerPrefs.DeleteAll();
+			c = Harness.Backend(server, load: false);
+			c.Resolve<NBSConnectionList>().Localhost.ClientSecret = "wrong";
+			Run(c, c.Resolve<INBSService>().As<AsyncService>().Load());
+			Assert.Empty(c.Resolve<INBSService>().PlayerId);
+			using (var log = new Harness.Log())
+			{
+				Run(c, c.Resolve<NBSConfigService>().SyncConfig());
+				Assert.False(log.Has("EXCEPTION"));
+			}
+			var sync = c.Resolve<NBSCloudSaveService>().SyncBucket((m, online, local) => null, "deck", "v1");
+			Run(c, sync);
+			Assert.Equal(SyncBucketResult.Status.Fail, sync.Result);
 		}
 
 		[Fact]

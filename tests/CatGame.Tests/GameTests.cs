@@ -76,7 +76,13 @@ namespace CatGame.Tests
 		{
 			using (var log = new Harness.Log())
 			{
+				var director = ProgramFixture.Container.Resolve<SceneDirector>();
+				var changes = new System.Collections.Generic.List<string>();
+				SceneDirector.SceneChangedHandler onChange = changes.Add;
+				director.OnSceneChanged += onChange;
 				StartCustomGame();
+				director.OnSceneChanged -= onChange;
+				Assert.Equal(new[] { nameof(CatGameRoot) }, changes);
 				var config = Game().CurrentState.Persistent.Config;
 				Assert.Equal(new[] { GameConfig.PlayerType.Human, GameConfig.PlayerType.AI }, config.Players.Select(p => p.type));
 				PlayUntil(() => HumanTurn() && Game().CurrentState.Current.Market.Count == 1);

@@ -89,10 +89,12 @@ namespace CatGame.Tests
 			SceneManager.UnloadSceneAsync(SceneManager.GetSceneByName(nameof(TwinRoot)));
 		}
 
+		// The build is 1.0.
 		[Theory]
-		[InlineData(1, 0)]
-		[InlineData(0, 1)]
-		public void AVersionBelowTheRemoteMinimumGoesToForceUpdate(int major, int minor)
+		[InlineData(2, 0, "ForceUpdateRoot")]
+		[InlineData(1, 1, "ForceUpdateRoot")]
+		[InlineData(1, 0, "CatSceneRoot")]
+		public void OnlyAVersionBelowTheRemoteMinimumGoesToForceUpdate(int major, int minor, string scene)
 		{
 			var server = Harness.StartServer(d =>
 			{
@@ -101,9 +103,9 @@ namespace CatGame.Tests
 			});
 			using (var player = new PlayerProcess(server))
 			{
-				var at = player.WaitFor("Possessing scene: ForceUpdateRoot");
+				var at = player.WaitFor("Possessing scene: " + scene);
 				player.Send("scenes");
-				Assert.Equal("scene SceneContainer: ForceUpdateRoot", player.Line(player.WaitFor("scene SceneContainer", at)));
+				Assert.Equal("scene SceneContainer: " + scene, player.Line(player.WaitFor("scene SceneContainer", at)));
 			}
 			server.StopAsync().Wait();
 		}

@@ -106,6 +106,8 @@ namespace UnityEngine
 	{
 		public static bool isEditor => false;
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+		/// <summary>The build's version, as Unity's player settings give it.</summary>
+		public static string version => "1.0";
 		/// <summary>Folder of the scenes' data files; the host may point it elsewhere.</summary>
 		public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Scenes");
 		/// <summary>Folder that holds one folder per asset bundle.</summary>

@@ -137,7 +137,7 @@ namespace Shared.Scripts.Services.pribevex
             yield return APIRequest(request);
 
             var resp = request.Response;
-            if (resp.StatusCode == 201)
+            if (resp != null && resp.StatusCode == 201)
             {
                 // A 201 with a body that fails to parse gives null here, and signup.data then
                 // throws.
@@ -160,7 +160,7 @@ namespace Shared.Scripts.Services.pribevex
                 if (CatGameGlobalSettings.NBSLogs)
                 {
                     Debug.Log("#NBS# Device registration failed");
-                    Debug.Log("#NBS# " + resp.DataAsText);
+                    Debug.Log("#NBS# " + resp?.DataAsText);
                 }
             }
 

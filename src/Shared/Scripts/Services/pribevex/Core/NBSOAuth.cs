@@ -162,7 +162,7 @@ namespace Shared.Scripts.Services.pribevex.Core
 				}
 				
 				// Reloads the token from PlayerPrefs, which brings back what a successful login
-				// just saved. After a failed login it brings back the old stored token.
+				// just saved. After a failed login it stays empty.
 				LoadCredentials();
 			}
 
@@ -182,8 +182,10 @@ namespace Shared.Scripts.Services.pribevex.Core
 
 		public void Invalidate()
 		{
-			// Afterwards the next SignRequestRoutine call logs in again.
+			// Afterwards the next SignRequestRoutine call logs in again. The stored token is cleared
+			// too, so a failed login does not bring the rejected one back.
 			Token = new NBSToken();
+			Token.Save();
 		}
 		
 		public bool HasValidPublicToken => Token != null && Token.IsValidPublic;

@@ -23,9 +23,9 @@ namespace Shared.Scripts.Services.pribevex.Requests
 
         public override IEnumerator PostRequestRoutine(HTTPResponse resp, INBSService nbs)
         {
-            // Anything other than 304, errors included, counts as new data. resp must not be null
-            // here.
-            NewData = resp.StatusCode != 304;
+            // Anything other than 304, errors included, counts as new data. No response at all
+            // brings none.
+            NewData = resp != null && resp.StatusCode != 304;
             yield break;
         }
         public string ConfigName { get; private set; }

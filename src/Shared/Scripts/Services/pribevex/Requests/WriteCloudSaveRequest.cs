@@ -38,13 +38,13 @@ namespace Shared.Scripts.Services.pribevex.Requests
         public override IEnumerator PostRequestRoutine(HTTPResponse resp, INBSService nbs)
         {
             // On 409 the server's copy and its etag are kept for conflict resolution.
-            if (resp.StatusCode == 409)
+            if (resp?.StatusCode == 409)
             { //Conflict
                 RemoteEtag = Response.Value<string>("etag");
                 RemoteData = Response.Value<string>("data");
                 Result = eResult.Conflict;
             }
-            else if (resp.StatusCode == 200)
+            else if (resp?.StatusCode == 200)
             {
                 // On success the local data is now the remote copy, under the new etag.
                 RemoteEtag = Response.Value<string>("etag");

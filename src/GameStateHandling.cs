@@ -346,8 +346,8 @@ public class CatGameRoot : SceneRootT<CatGameRoot.GameParams>, IGameMessageHandl
         if ((gameConfig.Ranked && _facebook.IsLoggedIn) || CatGameGlobalSettings.ForceScoreSubmission) {
             // First throws if every player is AI. Submission therefore needs at least one human
             // player, including when it is forced.
-            var playerData = System.Linq.Enumerable.First(sortedPlayerScoreData, (playerData1) => {
-                return !_gameStateManager.CurrentState.Current.IsAI(playerData1.playerIndex);
+            var playerData = System.Linq.Enumerable.First(sortedPlayerScoreData, (scoreData) => {
+                return !_gameStateManager.CurrentState.Current.IsAI(scoreData.playerIndex);
             });
             _nbs.RunRequest<LeaderboardScoreRequest>(new LeaderboardScoreRequest(playerData.score));
         }

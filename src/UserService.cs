@@ -15,14 +15,14 @@ public class UserService : AsyncService
     private static string GenerateId()
     {
         const string chars = "acmnpsdfghkqweruxzv23457";
-        string passwordStr = string.Empty;
+        string id = string.Empty;
 
         for (int i = 0; i < 12; i++)
         {
-            passwordStr = passwordStr + chars[Random.Range(0, chars.Length)];
+            id = id + chars[Random.Range(0, chars.Length)];
         }
 
-        return passwordStr;
+        return id;
     }
 
     protected override IEnumerator LoadRoutine()

@@ -49,10 +49,10 @@ namespace Shared.Scripts.Services.pribevex
 			try
 			{
 				var serialized = PlayerPrefs.GetString(BucketEtagKey, string.Empty);
-				var btd = JsonConvert.DeserializeObject<Dictionary<string, BucketData>>(serialized);
-				if (btd != null)
+				var allData = JsonConvert.DeserializeObject<Dictionary<string, BucketData>>(serialized);
+				if (allData != null)
 				{
-					return btd;
+					return allData;
 				}
 			}
 			catch{}
@@ -62,13 +62,13 @@ namespace Shared.Scripts.Services.pribevex
 
 		BucketData LoadBucketData(string bucketName)
 		{
-			var dl = LoadAllBucketData();
-			if (dl == null)
+			var allData = LoadAllBucketData();
+			if (allData == null)
 			{
 				return new BucketData();
 			}
 
-			return dl.ContainsKey(bucketName) ? dl[bucketName] : new BucketData(); 
+			return allData.ContainsKey(bucketName) ? allData[bucketName] : new BucketData(); 
 		}
 
 		/// <summary>
@@ -77,10 +77,10 @@ namespace Shared.Scripts.Services.pribevex
 		/// </summary>
 		void SaveBucketData(string bucketName, BucketData data)
 		{
-			var dl = LoadAllBucketData();
-			dl[bucketName] = data;
+			var allData = LoadAllBucketData();
+			allData[bucketName] = data;
 
-			var serialized = JsonConvert.SerializeObject(dl);
+			var serialized = JsonConvert.SerializeObject(allData);
 			PlayerPrefs.SetString(BucketEtagKey, serialized);
 			PlayerPrefs.Save();
 		}

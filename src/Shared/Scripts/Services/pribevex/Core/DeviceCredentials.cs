@@ -25,7 +25,7 @@ namespace Shared.Scripts.Services.pribevex.Core
 		private static String GenerateRandStr()
 		{
 			String s = string.Empty;
-			var   z = "acmnpsdfghkqweruxzv23457";
+			var   chars = "acmnpsdfghkqweruxzv23457";
 			using (var rng = new RNGCryptoServiceProvider())
 			{
 				var buffer = new byte[1];
@@ -35,12 +35,12 @@ namespace Shared.Scripts.Services.pribevex.Core
 					// Rejection sampling. 256 % 24 = 16, so bytes 240 and up are discarded. The
 					// 240 bytes kept split evenly into 10 per symbol, which keeps the choice
 					// unbiased.
-					if (buffer[0] >= 256 - 256 % z.Length)
+					if (buffer[0] >= 256 - 256 % chars.Length)
 					{
 						continue;
 					}
 
-					char c = z[buffer[0] % z.Length];
+					char c = chars[buffer[0] % chars.Length];
 					s += c;
 				}
 			}

@@ -99,8 +99,7 @@ public class CatGameRoot : SceneRootT<CatGameRoot.GameParams>, IGameMessageHandl
     protected CatGame.Scripts.Logic.GameStateManager LoadExistingGameState() {
         string json = PlayerPrefs.GetString("currentGame");
         // The saved game is rebuilt with the standard repository, which every saved game uses.
-        var game = CatGame.Scripts.Logic.GameStateManager.FromJson(json, standardCatRepo);
-        return game;
+        return CatGame.Scripts.Logic.GameStateManager.FromJson(json, standardCatRepo);
     }
 
     protected CatGame.Scripts.Logic.GameStateManager CreateTutorialGameState(CatGame.Scripts.Logic.GameConfig tutorialConfig) {

@@ -31,7 +31,7 @@ public class RemoteConfigService<TSettingsClass> : AsyncService, IApplicationSus
 		FieldInfo[] allFields = typeof(TSettingsClass).GetFields();
 		foreach (var field in allFields)
 		{
-			var newVal = (object)null;
+			object newVal = null;
 			// GetValue on a null settings object throws for instance fields.
 			var curVal = field.GetValue(settings);
 			var fieldName = field.Name;

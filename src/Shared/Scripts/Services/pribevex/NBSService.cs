@@ -34,8 +34,7 @@ namespace Shared.Scripts.Services.pribevex
         //Warning caller should set header content type
         private HTTPRequest CreateRequest(Uri url, HTTPMethods method)
         {
-            var req = new HTTPRequest(url, method);
-            return req;
+            return new HTTPRequest(url, method);
         }
 
         /// <summary>

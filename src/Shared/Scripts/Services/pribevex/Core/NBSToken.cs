@@ -30,8 +30,7 @@ namespace Shared.Scripts.Services.pribevex.Core
 			}
 			catch (Exception) {}
 
-			t = t ?? new NBSToken();
-			return t;
+			return t ?? new NBSToken();
 		}
 
 		public void Save()
